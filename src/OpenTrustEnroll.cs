@@ -181,7 +181,7 @@ namespace IXVEVO.OBRANO
                 {
                     key = "pkcs10",
                     Item1ElementName = Item1ChoiceType.Value,
-                    Item1 = certificateEnrollData.CsrString
+                    Item1 = certificateEnrollData.PkiCsrParameters.CsrString
                 };
 
                 // The request-specific fields go into the inner hash table under key "1", while
@@ -189,18 +189,18 @@ namespace IXVEVO.OBRANO
                 // appended to this array one slot at a time.
                 Item[] itemArray = new Item[] { item361, item362, item363, item364 };
 
-                if (certificateEnrollData.SubjectAlternativeNames != null
-                       && certificateEnrollData.SubjectAlternativeNames.Count > 0)
+                if (certificateEnrollData.PkiCsrParameters.SubjectAlternativeNames != null
+                       && certificateEnrollData.PkiCsrParameters.SubjectAlternativeNames.Count > 0)
                 {
 
-                    if (certificateEnrollData.SubjectAlternativeNames.Exists(
+                    if (certificateEnrollData.PkiCsrParameters.SubjectAlternativeNames.Exists(
                                                                 s => s.Type == SubjectAlternativeNameType.DNSName))
                     {
 
                         // Prefer a DNS alternative name that looks like a fully qualified host: it
                         // contains a dot and no '@'. Only the first match is sent, because the
                         // message carries a single subjectAltNameDNS1 entry.
-                        SubjectAlternativeName san = certificateEnrollData.SubjectAlternativeNames.Find(
+                        SubjectAlternativeName san = certificateEnrollData.PkiCsrParameters.SubjectAlternativeNames.Find(
                             s => s.Type == SubjectAlternativeNameType.DNSName
                             && s.Name.Contains(".") && !s.Name.Contains("@"));
 
@@ -209,7 +209,7 @@ namespace IXVEVO.OBRANO
                         {
                             // Fallback for names without a dot, such as a bare host name. These
                             // are still sent as the DNS value as long as they contain no '@'.
-                            san = certificateEnrollData.SubjectAlternativeNames.Find(
+                            san = certificateEnrollData.PkiCsrParameters.SubjectAlternativeNames.Find(
                                 s => s.Type == SubjectAlternativeNameType.DNSName && !s.Name.Contains("@"));
                         }
 
@@ -219,7 +219,7 @@ namespace IXVEVO.OBRANO
                             // Last resort: every DNS entry contains '@', so the first DNS entry is
                             // taken as is. This cannot be null, because the Exists check above
                             // already found a DNS entry.
-                            san = certificateEnrollData.SubjectAlternativeNames.Find(
+                            san = certificateEnrollData.PkiCsrParameters.SubjectAlternativeNames.Find(
                                 s => s.Type == SubjectAlternativeNameType.DNSName);
                         }
 
@@ -242,7 +242,7 @@ namespace IXVEVO.OBRANO
 
                     }
 
-                    if (certificateEnrollData.SubjectAlternativeNames.Exists(
+                    if (certificateEnrollData.PkiCsrParameters.SubjectAlternativeNames.Exists(
                                         s => s.Type == SubjectAlternativeNameType.IPAddress))
                     {
 
@@ -253,23 +253,23 @@ namespace IXVEVO.OBRANO
                         {
                             key = SUBALTNAME_IP,
                             Item1ElementName = Item1ChoiceType.Value,
-                            Item1 = certificateEnrollData.SubjectAlternativeNames.Find(s => s.Type == SubjectAlternativeNameType.IPAddress).Name
+                            Item1 = certificateEnrollData.PkiCsrParameters.SubjectAlternativeNames.Find(s => s.Type == SubjectAlternativeNameType.IPAddress).Name
                         };
                         itemArray[itemArray.Length - 1] = item366;
                         Logger.Info(string.Format("Adding SAN for IP Key = {0} ; Value = {1}", SUBALTNAME_IP,
-                            certificateEnrollData.SubjectAlternativeNames.Find(s => s.Type == SubjectAlternativeNameType.IPAddress).Name));
+                            certificateEnrollData.PkiCsrParameters.SubjectAlternativeNames.Find(s => s.Type == SubjectAlternativeNameType.IPAddress).Name));
                     }
 
                     //CR: We are not handling Email Alt name.
 
                     //Upn is not supported in Obrano. However, upn is part of csn/san if obrano requires to log an Upn, it can be added later
-                    if (certificateEnrollData.SubjectAlternativeNames.Exists(
+                    if (certificateEnrollData.PkiCsrParameters.SubjectAlternativeNames.Exists(
                                                         s => s.Type == SubjectAlternativeNameType.UPN))
                     {
 
                         // A UPN entry is logged but never added to the message, so the certificate
                         // request carries no UPN key.
-                        string upn = certificateEnrollData.SubjectAlternativeNames.Find(
+                        string upn = certificateEnrollData.PkiCsrParameters.SubjectAlternativeNames.Find(
                             s => s.Type == SubjectAlternativeNameType.UPN).Name;
                         Logger.Info(string.Format("Adding SAN for Upn Value = {0}", upn));
                         Logger.Info("As the valid Upn key not available from Opentrust, We are skipping to send Upn.");
