@@ -59,12 +59,13 @@ namespace IXVEVO.OBRANO.Tests
         }
 
         /// <summary>
-        /// The subjectAltName entries as "DNS:name" and "IP:address", read from the DER.
+        /// The subjectAltName entries of the returned certificate as "DNS:name" and "IP:address",
+        /// read from the DER.
         /// </summary>
-        private static List<string> AltNames(X509Certificate2 certificate)
+        private static List<string> AltNames(CertificateEnrollResult result)
         {
             List<string> names = new List<string>();
-            X509Extension extension = certificate.Extensions["2.5.29.17"];
+            X509Extension extension = new X509Certificate2(Convert.FromBase64String(result.SignedCertString)).Extensions["2.5.29.17"];
             byte[] der = extension == null ? new byte[2] : extension.RawData;
             for (int i = 2; i < der.Length; i += 2 + der[i + 1])
             {
@@ -152,9 +153,9 @@ namespace IXVEVO.OBRANO.Tests
             CertificateEnrollResult bare = provider.Enroll(Request("app", AltName(SubjectAlternativeNameType.DNSName, "app")));
             CertificateEnrollResult upnOnly = provider.Enroll(Request("app", AltName(SubjectAlternativeNameType.UPN, "app@example.com")));
 
-            Assert.Equal(new[] { "DNS:app.example.com", "IP:192.0.2.10" }, AltNames(new X509Certificate2(Convert.FromBase64String(all.SignedCertString))));
-            Assert.Equal(new[] { "DNS:app" }, AltNames(new X509Certificate2(Convert.FromBase64String(bare.SignedCertString))));
-            Assert.Empty(AltNames(new X509Certificate2(Convert.FromBase64String(upnOnly.SignedCertString))));
+            Assert.Equal(new[] { "DNS:app.example.com", "IP:192.0.2.10" }, AltNames(all));
+            Assert.Equal(new[] { "DNS:app" }, AltNames(bare));
+            Assert.Empty(AltNames(upnOnly));
         }
 
         [Fact]
