@@ -21,8 +21,8 @@ issue() { # name subject extensions
 }
 [ -f server.crt ] || issue server "/CN=localhost" "subjectAltName=DNS:localhost\nextendedKeyUsage=serverAuth"
 if [ ! -f client.crt ]; then
-    rm -f imported
     issue client "/CN=$client" "extendedKeyUsage=clientAuth"
+    openssl x509 -in client.crt -outform der -out client.der
     openssl pkcs12 -export -in client.crt -inkey client.key -out client.pfx -passout "pass:$password" \
         -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
 fi
@@ -35,12 +35,16 @@ if ! cmp -s ca.crt /usr/local/share/ca-certificates/opentrust-stand-in-ca.crt; t
     cert-sync /etc/ssl/certs/ca-certificates.crt >/dev/null
 fi
 
-# Keep only this client certificate under its subject name in LocalMachine\My.
-if [ ! -f imported ]; then
+# Keep only this client certificate under its subject name in LocalMachine\My, which Mono
+# keeps in /usr/share/.mono/certs/My (another checkout may have put its own there).
+current=no
+for stored in /usr/share/.mono/certs/My/*.cer; do
+    cmp -s client.der "$stored" && current=yes
+done
+if [ $current = no ]; then
     for old in $(certmgr -list -c -m My | grep -A4 "Subject Name: *CN=$client\$" | sed -n 's/.*Unique Hash: *//p'); do
         certmgr -del -c -m My "$old" >/dev/null
     done
     certmgr -importKey -c -m -p "$password" My client.pfx >/dev/null
     certmgr -add -c -m My client.crt >/dev/null
-    touch imported
 fi
