@@ -393,6 +393,12 @@ namespace IXVEVO.OBRANO
                 Logger.Error("Failure in fetching the certificate profile details from Opentrust PKI" + ex.ToString());
                 throw new CertificateEnrollFaultException("Failure in fetching the certificate profile details from Opentrust PKI", ex);
             }
+            finally
+            {
+                // Each enrollment builds its own client, so its channel is released whatever the outcome.
+                if (openTrustConnectorService != null)
+                    openTrustConnectorService.Abort();
+            }
         }
 
         /// <summary>
