@@ -149,35 +149,35 @@ namespace IXVEVO.OBRANO
             };
             try
             {
-                Item item360 = new Item
+                Item profileItem = new Item
                 {
                     key = "0",
                     Item1ElementName = Item1ChoiceType.Value,
                     Item1 = GetParamValue(ProfileName)
                 };
 
-                Item item361 = new Item
+                Item commonNameItem = new Item
                 {
                     key = COMMON_NAME,
                     Item1ElementName = Item1ChoiceType.Value,
                     Item1 = certificateEnrollData.PkiCsrParameters.CommonName 
                 };
 
-                Item item362 = new Item
+                Item contactEmailItem = new Item
                 {
                     key = CONTACT_EMAIL,
                     Item1ElementName = Item1ChoiceType.Value,
                     Item1 = GetParamValue(ContactEmail)
                 };
 
-                Item item363 = new Item
+                Item zoneItem = new Item
                 {
                     key = ZONE,
                     Item1ElementName = Item1ChoiceType.Value,
                     Item1 = GetParamValue(Zone)
                 };
 
-                Item item364 = new Item
+                Item csrItem = new Item
                 {
                     key = "pkcs10",
                     Item1ElementName = Item1ChoiceType.Value,
@@ -187,7 +187,7 @@ namespace IXVEVO.OBRANO
                 // The request-specific fields go into the inner hash table under key "1", while
                 // the profile sits beside it under key "0". The alternative-name items below are
                 // appended to this array one slot at a time.
-                Item[] itemArray = new Item[] { item361, item362, item363, item364 };
+                Item[] itemArray = new Item[] { commonNameItem, contactEmailItem, zoneItem, csrItem };
 
                 if (certificateEnrollData.PkiCsrParameters.SubjectAlternativeNames != null
                        && certificateEnrollData.PkiCsrParameters.SubjectAlternativeNames.Count > 0)
@@ -229,13 +229,13 @@ namespace IXVEVO.OBRANO
                             // index. The DNS entry therefore comes before the IP entry whenever
                             // both are present.
                             Array.Resize<Item>(ref itemArray, itemArray.Length + 1);
-                            Item item365 = new Item
+                            Item dnsAltNameItem = new Item
                             {
                                 key = SUBALTNAME_DNS,
                                 Item1ElementName = Item1ChoiceType.Value,
                                 Item1 = san.Name
                             };
-                            itemArray[itemArray.Length - 1] = item365;
+                            itemArray[itemArray.Length - 1] = dnsAltNameItem;
 
                             Logger.Info(string.Format("Adding SAN for DNS Key = {0} ; Value = {1}", SUBALTNAME_DNS, san.Name));
                         }
@@ -249,13 +249,13 @@ namespace IXVEVO.OBRANO
                         // Only the first IP address alternative name is sent. Any further IP
                         // entries are dropped without being logged.
                         Array.Resize<Item>(ref itemArray, itemArray.Length + 1);
-                        Item item366 = new Item
+                        Item ipAltNameItem = new Item
                         {
                             key = SUBALTNAME_IP,
                             Item1ElementName = Item1ChoiceType.Value,
                             Item1 = certificateEnrollData.PkiCsrParameters.SubjectAlternativeNames.Find(s => s.Type == SubjectAlternativeNameType.IPAddress).Name
                         };
-                        itemArray[itemArray.Length - 1] = item366;
+                        itemArray[itemArray.Length - 1] = ipAltNameItem;
                         Logger.Info(string.Format("Adding SAN for IP Key = {0} ; Value = {1}", SUBALTNAME_IP,
                             certificateEnrollData.PkiCsrParameters.SubjectAlternativeNames.Find(s => s.Type == SubjectAlternativeNameType.IPAddress).Name));
                     }
@@ -279,14 +279,14 @@ namespace IXVEVO.OBRANO
                 // The inner items must be tagged HashTable and the outer message tagged Array. The
                 // serializer picks the element name from these choice values, not from the runtime
                 // type.
-                Item item = new Item
+                Item requestFieldsItem = new Item
                 {
                     key = "1",
                     Item1ElementName = Item1ChoiceType.HashTable,
                     Item1 = itemArray
                 };
 
-                Item[] items = new Item[] { item360, item };
+                Item[] items = new Item[] { profileItem, requestFieldsItem };
 
                 request.Message.Item = items;
                 request.Message.ItemElementName = ItemChoiceType.Array;
